@@ -1,17 +1,14 @@
 using System;
 using System.Collections;
 using BelneVel.KRCModel;
-using BelneVel.KRCModel.ExternalService;
 using BelneVel.KRCModel.Commands;
 using BelneVel.KRCModel.Messages;
 using BelneVel.KRCModel.LogBook;
 using BelneVel.KRCModel.Robot;
-using BelneVel.KRCModel.WCF;
 using BelneVel.KRCModel.Robot.PowerManagement;
 
 using BelneVel.PlugIn;
 
-using BelneVel.KRCModel.Monitor;
 using System.Timers;
 using System.Runtime.InteropServices;
 using System.IO;
