@@ -178,6 +178,8 @@ namespace BelneVel.SetupServices.Tests
             Assert.False(File.Exists(Shortcut));
             Assert.Empty(model.LogBook.Entries);
             Assert.Equal(PowerStartTypes.COLD, StartType());
+            //Leave the prefix's startup folder usable for make run
+            File.WriteAllText(Startup + @"\desktop.ini", "");
         }
     }
 }
