@@ -55,9 +55,9 @@ namespace BelneVel.Hmi
                 {
                     MessageData message = model.Messages.Shown[messagesShown];
                     Console.WriteLine(message.Type + " " + message.Number + " " + message.Key + " [" + String.Join(", ", message.Parameters) + "]");
-                    dialog = message as DialogData ?? dialog;
-                    if (message == dialog)
+                    if (message is DialogData)
                     {
+                        dialog = (DialogData)message;
                         for (int i = 0; i < dialog.Answers.Length; i++)
                         {
                             if (dialog.Answers[i].Length > 0)
