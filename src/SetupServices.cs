@@ -297,7 +297,7 @@ namespace BelneVel.SetupServices
 
             if (strCommonStartupPath.EndsWith("\\"))
             {
-                strCommonStartupPath.Remove(strCommonStartupPath.Length - 1, 1);
+                strCommonStartupPath = strCommonStartupPath.Remove(strCommonStartupPath.Length - 1, 1);
             }
 
             //Move the content of c:\\ProgramData\\Microsoft\\Windows\\"Start Menu"\Programs\Startup
@@ -334,7 +334,7 @@ namespace BelneVel.SetupServices
             StringBuilder strBuild= new StringBuilder();
             try
             {
-                RegistryKey regKeyVersion = Registry.LocalMachine.OpenSubKey("SOFTWARE\\LANDALIA Roboter GmbH\\Version");
+                using RegistryKey regKeyVersion = Registry.LocalMachine.OpenSubKey("SOFTWARE\\LANDALIA Roboter GmbH\\Version");
                 strBuild.Append(regKeyVersion.GetValue("KRCVersion").ToString());
                 strBuild.Append(" ");
                 strBuild.Append(regKeyVersion.GetValue("Version").ToString());
@@ -386,8 +386,9 @@ namespace BelneVel.SetupServices
         protected bool MoveStartuptoLinksdir(string startupDirName, string linkDirName)
         {
             DirectoryInfo dir = new DirectoryInfo(linkDirName);
+            //links saved by an earlier preparation stay, only the shortcut is made anew
             if (dir.Exists)
-                dir.Delete(true);
+                return true;
             dir = null;
 
             try 
@@ -421,7 +422,7 @@ namespace BelneVel.SetupServices
 
             try
             {
-                RegistryKey regKeyWindows = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders");
+                using RegistryKey regKeyWindows = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\Windows\\CurrentVersion\\Explorer\\Shell Folders");
                 strCommonPath = regKeyWindows.GetValue("Common Startup").ToString();
             }
             catch (Exception)

@@ -160,6 +160,7 @@ namespace BelneVel.SetupServices.Tests
 
             plugIn.RunCommand(170);
             Dialog().Press(5);
+            AssertPrepared(@"D:\KRC1_CD\Setup.exe");
             Assert.Equal(2, model.LogBook.Entries.Count);
             Assert.Single(Shown().FindAll(s => s.StartsWith("STATE UpdatePreparedPleaseReboot")));
         }
