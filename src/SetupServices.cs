@@ -154,8 +154,8 @@ namespace BelneVel.SetupServices
         public SetupServices()
 		{
             SetCommandMap(new CommandItem[] {
-                new CommandItem((Int16) 20, OnAutoUpdate),
-                new CommandItem((Int16) 170, OnRepair),
+                new CommandItem((Int16)MP.AutoUpdate, OnAutoUpdate),
+                new CommandItem((Int16)MP.Repair, OnRepair),
             });
         }
 
