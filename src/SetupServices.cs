@@ -219,20 +219,13 @@ namespace BelneVel.SetupServices
             string filePathInx = Path.Combine(path, "Setup.inx");
             string filePathExe = Path.Combine(path, "Setup.exe");
 
-            bool existsIns;
-            bool existsInx;
-            bool existsExe;
+            bool existsIns = System.IO.File.Exists(filePathIns);
+            bool existsInx = System.IO.File.Exists(filePathInx);
+            bool existsExe = System.IO.File.Exists(filePathExe);
 
-            existsIns = System.IO.File.Exists(filePathIns);
-            existsInx = System.IO.File.Exists(filePathInx);
-            existsExe = System.IO.File.Exists(filePathExe);
-
-            if (((existsIns == true) && (existsExe != false)) || ((existsInx == true) && (existsExe != false)))
+            if ((existsIns && existsExe) || (existsInx && existsExe))
             {
-                if (ReadSetupFile(path))
-                    return true;
-                else
-                    return false;
+                return ReadSetupFile(path);
             }
             else
             {
