@@ -305,9 +305,7 @@ namespace BelneVel.SetupServices
 
 
             //write into log that we are finished --> LOG
-            LogMessages logMsg = LogMessages.SetupPrepared;
-            string[] logParams = { GetVersionInfoFromReg() };
-            MessageHelper.WriteLog(logMsg, logParams);
+            MessageHelper.WriteLog(LogMessages.SetupPrepared, GetVersionInfoFromReg());
 
             //wait for reboot command
             if (this.updatePreparedReboot == null)
