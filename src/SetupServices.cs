@@ -42,7 +42,7 @@ namespace BelneVel.SetupServices
 
         internal static DialogData CreateDialog(Messages id, params string[] answers)
         {
-            return krcModel.Messages.CreateDialog("SSV", (int)id, "BOF", (id).ToString(), answers);
+            return krcModel.Messages.CreateDialog("SSV", (int)id, "BOF", id.ToString(), answers);
         }
 
         internal static DialogData CreateDialog(Messages id, string[] answers, params string[] parameter)
@@ -341,7 +341,7 @@ namespace BelneVel.SetupServices
 
         protected bool CreateShortcut(string setupExePath, string startupPath)
         {
-            PrimaryInterOp.HmiShellLinkUtil.IShortcut link = null;
+            IShortcut link = null;
 
             try
             {
