@@ -488,9 +488,9 @@ namespace BelneVel.SetupServices
 
         //Read the key "Version" from the section "Version" of the file "Version.ini"
         //in the given directory
-        public bool ReadSetupFile(string file)
+        public bool ReadSetupFile(string directory)
         {
-            string iniFilePath = Path.Combine(file, "Version.ini");
+            string iniFilePath = Path.Combine(directory, "Version.ini");
 
             versionNr = String.Empty;
             if (File.Exists(iniFilePath))
